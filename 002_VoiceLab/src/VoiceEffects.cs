@@ -114,8 +114,7 @@ namespace VoiceLab
         private class Chain
         {
             public readonly Recipe Recipe;
-            private readonly Line[] shifters;
-            private readonly float[] shifterPhase;
+            private readonly Shifter[] shifters;
             private readonly Biquad high, low;
             private readonly Line echo = new Line(Rate), wobble = new Line(1024);
             private readonly Reverb reverb;
@@ -127,8 +126,7 @@ namespace VoiceLab
             public Chain(Recipe recipe)
             {
                 Recipe = recipe;
-                shifters = recipe.Shifts.Select(s => new Line(4096)).ToArray();
-                shifterPhase = new float[recipe.Shifts.Length];
+                shifters = recipe.Shifts.Select(s => new Shifter()).ToArray();
                 if (recipe.High > 0) high = new Biquad(recipe.High, true);
                 if (recipe.Low > 0) low = new Biquad(recipe.Low, false);
                 if (recipe.Room > 0) reverb = new Reverb(recipe.Size);
@@ -143,7 +141,7 @@ namespace VoiceLab
                 {
                     y = 0;
                     for (int i = 0; i < shifters.Length; i++)
-                        y += Shift(i, x, (float)Math.Pow(2, (r.Shifts[i] + pitch) / 12));
+                        y += shifters[i].Process(x, (float)Math.Pow(2, (r.Shifts[i] + pitch) / 12));
                     y /= (float)Math.Sqrt(shifters.Length);
                 }
                 if (high != null) y = high.Process(y);
@@ -179,22 +177,53 @@ namespace VoiceLab
                 if (reverb != null) y += reverb.Process(y) * r.Room;
                 return y;
             }
+        }
 
-            /// <summary>
-            /// Reads a delay line at a speed of ratio: two taps half a 40 ms window apart sweep
-            /// through it, each faded out where it jumps back.
-            /// </summary>
-            private float Shift(int i, float x, float ratio)
+        /// <summary>
+        /// Shifts the pitch by reading a delay line at a speed of ratio. When the tap runs too
+        /// close to the newest sample, or too far behind it, it jumps by about 34 ms to the point
+        /// whose recent samples best match its own, and fades across in 6 ms, so the waveform
+        /// carries on without a beat.
+        /// </summary>
+        private class Shifter
+        {
+            private const int Fade = 256, Jump = 1500, Search = 400, Match = 128, Far = 3000;
+            private readonly Line line = new Line(8192);
+            private float delay = Jump, old;
+            private int fading;
+
+            public float Process(float x, float ratio)
             {
-                const float Window = 1800;
-                var line = shifters[i];
                 line.Write(x);
-                float p = shifterPhase[i] + (1 - ratio) / Window;
-                p -= (float)Math.Floor(p);
-                shifterPhase[i] = p;
-                float q = (p + 0.5f) % 1;
-                return line.Read(1 + p * Window) * (float)Math.Sin(Math.PI * p)
-                     + line.Read(1 + q * Window) * (float)Math.Sin(Math.PI * q);
+                delay += 1 - ratio;
+                old += 1 - ratio;
+                if (fading == 0 && (delay < (ratio - 1) * Fade + 2 || delay > Far))
+                {
+                    old = delay;
+                    delay = Best(delay, delay < Far ? 1 : -1);
+                    fading = Fade;
+                }
+                if (fading == 0) return line.Read(delay);
+                float t = (float)fading-- / Fade;
+                return line.Read(old) * t + line.Read(delay) * (1 - t);
+            }
+
+            private float Best(float from, int direction)
+            {
+                float best = from + direction * Jump, score = float.MinValue;
+                for (int jump = Jump - Search; jump <= Jump + Search; jump++)
+                {
+                    float to = from + direction * jump, dot = 0, energy = 1e-9f;
+                    for (int k = 0; k < Match; k++)
+                    {
+                        float v = line.Read(to + k);
+                        dot += line.Read(from + k) * v;
+                        energy += v * v;
+                    }
+                    float match = dot / (float)Math.Sqrt(energy);
+                    if (match > score) { score = match; best = to; }
+                }
+                return best;
             }
         }
 
