@@ -154,7 +154,7 @@ namespace VoiceLab.Tests
         }
 
         [Fact]
-        public void AudioEngineGatesAndLevelsTheMicrophone()
+        public void MicLevelGatesLevelsAndHearsHowling()
         {
             var mic = new MicLevel();
             var random = new Random(1);
