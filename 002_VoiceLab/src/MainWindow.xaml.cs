@@ -174,7 +174,7 @@ namespace VoiceLab
             Level(GainFader, "gainMax", v => engine.Mic.MaxGain = (float)v);
             HearButton.IsChecked = engine.HearVoice = settings.Get("entendre", 0.0) == 1;
             SaturateSoundsBox.IsChecked = engine.SaturateSounds = settings.Get("saturerSons", 0.0) == 1;
-            SavedVoices.ItemsSource = settings.Keys("voix.").Select(k => k.Substring(5)).ToList();
+            ListSavedVoices();
         }
 
         /// <summary>A fader starts at its saved value; each change goes to the engine and the settings.</summary>
@@ -240,6 +240,11 @@ namespace VoiceLab
             if (name == null) return;
             settings.Set("voix." + name, string.Join(";", engine.Effects.Voice, engine.Effects.Mode.ToString(),
                 DriveFader.Value.ToString(CultureInfo.InvariantCulture), PitchFader.Value.ToString(CultureInfo.InvariantCulture)));
+            ListSavedVoices();
+        }
+
+        private void ListSavedVoices()
+        {
             SavedVoices.ItemsSource = settings.Keys("voix.").Select(k => k.Substring(5)).ToList();
         }
 

@@ -59,7 +59,7 @@ namespace VoiceLab
         {
             voicePhase = (voicePhase + pitch / Rate) % 1;
             double source = 2 * voicePhase - 1 + 0.1 * Noise;
-            return Band(Slots, source, f1, 0.15) + 0.6 * Band(Slots + 1, source, f2, 0.12);
+            return Res(Slots, source, f1, 0.15) + 0.6 * Res(Slots + 1, source, f2, 0.12);
         }
 
         // ---- Filters -----------------------------------------------------
@@ -78,9 +78,7 @@ namespace VoiceLab
         }
 
         /// <summary>Band-pass around freq; width is the band's width as a share of freq.</summary>
-        public double Res(int slot, double x, double freq, double width) { return Band(slot, x, freq, width); }
-
-        private double Band(int slot, double x, double freq, double width)
+        public double Res(int slot, double x, double freq, double width)
         {
             double w = 2 * Math.PI * Math.Min(freq, Rate * 0.45) / Rate;
             double alpha = Math.Sin(w) * width / 2, a0 = 1 + alpha;
