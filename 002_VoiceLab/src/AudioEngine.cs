@@ -268,10 +268,14 @@ namespace VoiceLab
 
                     if (recorder != null)
                     {
-                        // After an IO error the recorder is dropped, so the failure is reported
-                        // once and later samples are not written.
+                        // After an IO error the recorder is closed and dropped, so the failure is
+                        // reported once and later samples are not written.
                         try { recorder.Write(cast); }
-                        catch (IOException e) { recorder = null; fail = "Enregistrement interrompu : " + e.Message; }
+                        catch (IOException e)
+                        {
+                            try { recorder.Dispose(); } catch (IOException) { }
+                            recorder = null; fail = "Enregistrement interrompu : " + e.Message;
+                        }
                     }
 
                     // Headphones hear the voice only when HearVoice is set but always hear sounds;

@@ -83,8 +83,8 @@ namespace VoiceLab
             {
                 timer.Stop();
                 UnregisterKeys();
-                engine.Dispose();
                 SaveSettings();
+                engine.Dispose();
             };
         }
 
@@ -193,8 +193,12 @@ namespace VoiceLab
         {
             if (RecordButton.IsChecked != true)
             {
-                engine.StopRecording();
-                Say("Enregistré : " + lastRecording);
+                try
+                {
+                    engine.StopRecording();
+                    Say("Enregistré : " + lastRecording);
+                }
+                catch (IOException ex) { Say("Enregistrement interrompu : " + ex.Message); }
                 return;
             }
             RecordButton.IsChecked = false;

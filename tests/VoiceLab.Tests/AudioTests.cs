@@ -301,6 +301,8 @@ namespace VoiceLab.Tests
             Assert.False(engine.Recording);
             Assert.Single(messages);
             Assert.StartsWith("Enregistrement interrompu", messages[0]);
+            // The failed file is closed, not left open.
+            Assert.DoesNotContain(Directory.GetFiles("/proc/self/fd"), fd => new FileInfo(fd).LinkTarget == "/dev/full");
         }
 
         [Fact]
