@@ -55,7 +55,7 @@ namespace VoiceLab
         /// Fixed at 2048 values that callers write into before invalidating. Values beyond ±1 are
         /// clamped when drawn, so they cannot leave the control.
         /// </summary>
-        public readonly float[] Samples = new float[2048];
+        public readonly float[] Samples = new float[AudioEngine.ScopeSize];
         protected override void OnRender(System.Windows.Media.DrawingContext dc)
         {
             double w = ActualWidth, h = ActualHeight, mid = h / 2;
@@ -188,7 +188,7 @@ namespace VoiceLab
             }
             dc.DrawEllipse(Pencil.Color("#07080B"), null, new System.Windows.Point(29, 31), 20, 20);          // recessed shadow
             dc.DrawEllipse(Pencil.Color(IsKeyboardFocused ? "#5A6178" : "#3D3A50"),
-                new System.Windows.Media.Pen(Pencil.Color("#16232A"), 1.5), new System.Windows.Point(29, 29), 20, 20);
+                new System.Windows.Media.Pen(Pencil.Color(Pencil.Ink), 1.5), new System.Windows.Point(29, 29), 20, 20);
             dc.DrawEllipse(Pencil.Color("#2C2A3B"), null, new System.Windows.Point(29, 29), 13.5, 13.5);     // the cap
             dc.DrawLine(new System.Windows.Media.Pen(Pencil.Color("#F6F4EA"), 3) { StartLineCap = System.Windows.Media.PenLineCap.Round, EndLineCap = System.Windows.Media.PenLineCap.Round },
                 At(angle, 8), At(angle, 17.5));       // the white pointer
@@ -292,8 +292,8 @@ namespace VoiceLab
             string name = "";
             // Subtracting the enum value of Key.D0 or Key.NumPad0 turns the digit keys into "0" to
             // "9". Any other key uses its enum name.
-            if (Key >= System.Windows.Input.Key.D0 && Key <= System.Windows.Input.Key.D9) name = ((int)Key - 34).ToString();
-            else if (Key >= System.Windows.Input.Key.NumPad0 && Key <= System.Windows.Input.Key.NumPad9) name = "Pavé " + ((int)Key - 74).ToString();
+            if (Key >= System.Windows.Input.Key.D0 && Key <= System.Windows.Input.Key.D9) name = (Key - System.Windows.Input.Key.D0).ToString();
+            else if (Key >= System.Windows.Input.Key.NumPad0 && Key <= System.Windows.Input.Key.NumPad9) name = "Pavé " + (Key - System.Windows.Input.Key.NumPad0).ToString();
             else name = Key.ToString();
             return text + name;
         }

@@ -154,14 +154,14 @@ namespace VoiceLab
           if (color == null)
           {
             // Trait seul.
-            dc.DrawGeometry(null, MakePen(Pencil.Mix("#16232A", "#000000", 0.2), 2.4), shape);
+            dc.DrawGeometry(null, MakePen(Pencil.Mix(Pencil.Ink, "#000000", 0.2), 2.4), shape);
           }
           else
           {
-            // Only the 'k' and 'd' colours count as dark. The test compares the hex strings
-            // exactly as they appear in Colors, so changing either hex value there without
-            // changing it here would drop that colour's dark treatment.
-            bool dark = color == "#16232A" || color == "#4A5A62";
+            // Only the 'k' and 'd' colours count as dark. The test compares the strings exactly
+            // as they stand in Colors, so changing the 'd' hex value there without changing it
+            // here would drop that colour's dark treatment.
+            bool dark = color == Pencil.Ink || color == "#4A5A62";
             // StartPoint and EndPoint use the default relative units of the shape's bounding box.
             // The gradient runs from a quarter of the way across the top edge to 70% across the
             // bottom edge, so it lies diagonally on every shape, whatever its size.
@@ -243,7 +243,7 @@ namespace VoiceLab
     /// </summary>
     private static readonly Dictionary<char, string> Colors = new Dictionary<char, string>
     {
-      { 'w', "#FBFAF2" }, { 'k', "#16232A" }, { 'r', "#D8412F" },
+      { 'w', "#FBFAF2" }, { 'k', Pencil.Ink }, { 'r', "#D8412F" },
       { 'y', "#FFD34D" }, { 'b', "#5FA8D3" }, { 'g', "#5D9C59" },
       { 'o', "#9A6239" }, { 's', "#AEB8BA" }, { 'd', "#4A5A62" },
       { 'p', "#F2A7B0" }, { 'a', "#F0883A" }, { 'v', "#8B6BD9" },
