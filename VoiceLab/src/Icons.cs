@@ -186,7 +186,7 @@ namespace VoiceLab
             // units. The pupil "@24,41,1.5" in "mobile" has 3x3 bounds and is skipped. The base
             // "#17,36,14,8,2" in "ampoule" is 14x8 and gets one. The bounds measure the geometry
             // alone, without the pen width.
-            if (!(bounds.Width < 7) && !(bounds.Height < 7))
+            if (bounds.Width >= 7 && bounds.Height >= 7)
             {
               // The clip keeps the highlight ellipse inside the shape, even where the ellipse
               // reaches past a curved or pointed outline. The pop further down removes this clip

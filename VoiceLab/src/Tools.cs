@@ -93,20 +93,19 @@ namespace VoiceLab
             string result = null;
             foreach (string name in Icons.Names)
             {
-                string n = name;
                 // The background runs at 60 degrees from the base tone blended 10% toward white to
                 // the same tone blended 35% toward a dark purple.
                 var button = new Button
                 {
-                    Content = new IconView { Icon = n, Width = 36, Height = 36 },
+                    Content = new IconView { Icon = name, Width = 36, Height = 36 },
                     Padding = new Thickness(8),
                     Background = Pencil.Gradient(Pencil.Mix("#A9B4CC", "#FFFFFF", 0.1), Pencil.Mix("#A9B4CC", "#241048", 0.35), 60),
                     Margin = new Thickness(0, 0, 6, 6),
-                    ToolTip = n,
+                    ToolTip = name,
                 };
                 // The name is stored before DialogResult closes the window, so result is already
                 // set when ShowDialog returns.
-                button.Click += (s, e) => { result = n; window.DialogResult = true; };
+                button.Click += (s, e) => { result = name; window.DialogResult = true; };
                 wrap.Children.Add(button);
             }
             window.PreviewKeyDown += (s, e) =>
