@@ -515,12 +515,12 @@ namespace VoiceLab
 
         // ---- One device at a time (headphones or cable) -------------------
 
+        /// <summary>
+        /// One winmm output with its own six buffers and a Block-sized mix array that render
+        /// fills for each buffer.
+        /// </summary>
         private class Output
         {
-            /// <summary>
-            /// One winmm output with its own six buffers and a Block-sized mix array that render
-            /// fills for each buffer.
-            /// </summary>
             private IntPtr handle;
             private Buffer[] buffers;
             private readonly float[] mix = new float[Block];
@@ -591,12 +591,12 @@ namespace VoiceLab
             }
         }
 
+        /// <summary>
+        /// Pos is the next sample index into Data, and Fade drops from 1 toward 0 only once
+        /// Stopping is set.
+        /// </summary>
         private class Playing
         {
-            /// <summary>
-            /// Pos is the next sample index into Data, and Fade drops from 1 toward 0 only once
-            /// Stopping is set.
-            /// </summary>
             public string Key;
             public float[] Data;
             public int Pos;
