@@ -102,7 +102,7 @@ namespace Installateur
             using (var key = Registry.CurrentUser.CreateSubKey(UninstallKey))
             {
                 var version = FileVersionInfo.GetVersionInfo(Exe).FileVersion;
-                key.SetValue("DisplayName", "Voice Lab Gratuit");
+                key.SetValue("DisplayName", Offre.Nom);
                 key.SetValue("DisplayVersion", version);
                 key.SetValue("DisplayIcon", Exe);
                 key.SetValue("Publisher", "Voice Lab");

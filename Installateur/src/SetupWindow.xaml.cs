@@ -44,10 +44,10 @@ namespace Installateur
                 // Update wording appears whenever the program's executable already exists in the
                 // install folder.
                 var update = Setup.Installed;
-                Heading.Text = (update ? "Mettre à jour " : "Installer ") + "Voice Lab Gratuit";
+                Heading.Text = (update ? "Mettre à jour " : "Installer ") + Offre.Nom;
                 Detail.Text = update
                     ? "Vos réglages et vos sons sont gardés."
-                    : "10 voix, 63 sons. Tout tourne sur votre PC. Pas besoin de droits administrateur.";
+                    : Offre.Contenu + " Tout tourne sur votre PC. Pas besoin de droits administrateur.";
                 Option.Content = "Mettre un raccourci sur le Bureau";
                 Option.IsChecked = true;
                 MainButton.Content = update ? "Mettre à jour" : "Installer";
@@ -125,7 +125,7 @@ namespace Installateur
             }
             else
             {
-                Heading.Text = "Voice Lab Gratuit est installé";
+                Heading.Text = Offre.Nom + " est installé";
                 Detail.Text = "Vous le retrouverez dans le menu Démarrer" + (option ? " et sur le Bureau." : ".");
                 CloseButton.Content = "Fermer";
                 MainButton.Content = "Lancer Voice Lab";
